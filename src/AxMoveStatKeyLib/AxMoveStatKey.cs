@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BelneVel.KRCModel.Commands;
-using PrimaryInterOp;
+using MoveStatKey = PrimaryInterOp.MoveStatKey;
 using BelneVel.AxControls;
 
 namespace BelneVel.AxMoveStatKeyLib

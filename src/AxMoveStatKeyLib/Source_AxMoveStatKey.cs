@@ -9,7 +9,6 @@ namespace BelneVel.AxMoveStatKeyLib
 
 	using BelneVel.AxControls;
 	using BelneVel.KRCModel.Commands;
-	using BelneVel.Configuration;
 
 	/// <summary>
 	/// Windows Forms wrapper for the move/status key ActiveX control. It implements both IMoveKey

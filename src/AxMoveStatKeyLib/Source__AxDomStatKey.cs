@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using BelneVel.AxControls;
 using BelneVel.KRCModel.Commands;
-using BelneVel.Configuration;
 
 namespace BelneVel.AxMoveStatKeyLib
 {

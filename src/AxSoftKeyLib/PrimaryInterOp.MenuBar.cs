@@ -12,7 +12,7 @@ namespace BelneVel.AxSoftKeyLib
     using System.Security.Permissions;
 
     using BelneVel.AxControls;
-    using BelneVel.GARLATIXModel.Commands;
+    using BelneVel.KRCModel.Commands;
 
     /// <summary>
     /// This class wraps the ActiveX control BelneVel.AxSoftKeyLib.AxMenuBar and makes it available as a Windows Forms control.

@@ -10,7 +10,7 @@ namespace BelneVel.AxUserStatKeyLib
     using System.Drawing;
 
     using BelneVel.AxControls;
-    using BelneVel.GARLATIXModel.Commands;
+    using BelneVel.KRCModel.Commands;
 
     /// <summary>
     /// This class wraps the ActiveX control BelneVel.AxUserStatKeyLib.AxUserStatKey and makes it available as a Windows Forms control.
