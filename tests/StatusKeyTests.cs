@@ -70,10 +70,11 @@ namespace AxControls.Tests
 		{
 			var ocx = new ModeStatKeyStandIn();
 			var key = new AxModeStatKey();
-			ocx.Advise(new AxModeStatKeyEventMulticaster(key));
+			var events = new AxModeStatKeyEventMulticaster(key);
+			ocx.Advise(events);
 			Activate(key, ocx);
 			IModeKey mode = key;
-			UseStatusKey(key, ocx, new AxModeStatKeyEventMulticaster(key));
+			UseStatusKey(key, ocx, events);
 
 			mode.SafetySwitch = true;
 			mode.MouseMove = true;
@@ -89,7 +90,7 @@ namespace AxControls.Tests
 			mode.IncStateChanged += (s, e) => { Assert.Same(key, s); seen.Add("Inc " + e.State); };
 			mode.SafetySwitchChanged += (s, e) => { Assert.Same(key, s); seen.Add("Safety " + e.SafetySwitch); };
 			mode.IncState = 3;
-			new AxModeStatKeyEventMulticaster(key).SafetySwitchChanged(false);
+			events.SafetySwitchChanged(false);
 			Assert.Equal(new[] { "Inc 3", "Safety False" }, seen);
 		}
 
