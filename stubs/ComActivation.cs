@@ -17,8 +17,25 @@ namespace Stubs
 		/// </summary>
 		public static void Activate(AxHost control, object ocx)
 		{
+			Attach(control, ocx);
+			Create(control);
+		}
+
+		/// <summary>
+		/// The first half of Activate: the object is attached, as when it starts running after the
+		/// form's setup, but the control is not yet created.
+		/// </summary>
+		public static void Attach(AxHost control, object ocx)
+		{
 			typeof(AxHost).GetField("instance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, ocx);
 			Invoke(control, "AttachInterfaces");
+		}
+
+		/// <summary>
+		/// The second half of Activate: the control's first creation runs its OnCreateControl.
+		/// </summary>
+		public static void Create(AxHost control)
+		{
 			Invoke(control, "OnCreateControl");
 		}
 

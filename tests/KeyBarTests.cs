@@ -72,6 +72,22 @@ namespace AxControls.Tests
 			}
 		}
 
+		[Fact]
+		public void UserModeSetAfterAttachingIsWhatCreationApplies()
+		{
+			foreach (AxHost control in Bars())
+			{
+				var ocx = new KeyBarStandIn();
+				IKeyBar bar = (IKeyBar)control;
+				bar.UserMode = 1;
+				ComActivation.Attach(control, ocx);
+				bar.UserMode = 2;
+				ComActivation.Create(control);
+				Assert.Equal(1, ocx.InitCount);
+				Assert.Equal(2, bar.UserMode);
+			}
+		}
+
 		/// <summary>
 		/// Places each bar on a form whose handle exists, so the ini watcher's events reach it, points
 		/// it at fresh ini files and starts it; then writes the named file and pumps the form's

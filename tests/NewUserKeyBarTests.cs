@@ -59,5 +59,17 @@ namespace AxControls.Tests
 			Assert.Equal(new[] { "InitOCX", "UserMode=9" }, ocx.Calls);
 			Assert.True(ocx.Started);
 		}
+
+		[Fact]
+		public void UserModeSetAfterAttachingIsWhatCreationApplies()
+		{
+			var ocx = new NewUserKeyBarStandIn();
+			var bar = new AxNewUserKeyBar();
+			bar.UserMode = 9;
+			ComActivation.Attach(bar, ocx);
+			bar.UserMode = 4;
+			ComActivation.Create(bar);
+			Assert.Equal(new[] { "UserMode=4", "InitOCX", "UserMode=4" }, ocx.Calls);
+		}
 	}
 }

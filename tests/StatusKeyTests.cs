@@ -207,21 +207,27 @@ namespace AxControls.Tests
 			Assert.Equal("Gripper", ((IUserKey)key).UserText);
 		}
 
-		[Fact]
-		public void WhatIsSetBeforeActivationIsAppliedAfterInitOCX()
+		static Dictionary<IStatusKey, StatKeyStandIn> AllKeys()
 		{
-			var keys = new Dictionary<IStatusKey, StatKeyStandIn>
+			return new Dictionary<IStatusKey, StatKeyStandIn>
 			{
 				{ new AxCoordStatKey(), new CoordStatKeyStandIn() }, { new AxModeStatKey(), new ModeStatKeyStandIn() },
 				{ new AxStepStatKey(), new StepStatKeyStandIn() }, { new AxIncStatKey(), new IncStatKeyStandIn() },
 				{ new AxOvProStatKey(), new OvProStatKeyStandIn() }, { new AxOvJogStatKey(), new OvJogStatKeyStandIn() },
 				{ new AxMoveStatKey(), new MoveStatKeyStandIn() }, { new AxDomStatKey(), new DomStatKeyStandIn() },
 				{ new AxParaStatKey(), new ParaStatKeyStandIn() }, { new AxUserStatKey(), new UserStatKeyStandIn() },
+				{ new AxEAxisStatKey(), new EAxisStatKeyStandIn() },
 			};
-			foreach (var pair in keys)
+		}
+
+		[Fact]
+		public void WhatIsSetBeforeActivationIsAppliedAfterInitOCX()
+		{
+			foreach (var pair in AllKeys())
 			{
 				pair.Key.UserMode = 7;
 				if (pair.Key is IMoveKey) ((IMoveKey)pair.Key).KeyIndex = 3;
+				if (pair.Key is IModeKey) ((IModeKey)pair.Key).MoveKeyMappings = new short[] { 6, 5, 4, 3, 2, 1 };
 				if (pair.Key is IModeKey) ((IModeKey)pair.Key).MoveKeyMappings = new short[] { 1, 2, 3, 4, 5, 6 };
 				Assert.Empty(pair.Value.Calls);
 				Activate((AxHost)pair.Key, pair.Value);
@@ -233,6 +239,51 @@ namespace AxControls.Tests
 				Assert.True(pair.Value.Started);
 				Assert.Equal(7, pair.Key.UserMode);
 			}
+		}
+
+		/// <summary>
+		/// The object may start running after the form's setup and before the control is first
+		/// created: what is set in between is what creation applies after InitOCX.
+		/// </summary>
+		[Fact]
+		public void WhatIsSetAfterAttachingIsWhatCreationApplies()
+		{
+			foreach (var pair in AllKeys())
+			{
+				pair.Key.UserMode = 7;
+				if (pair.Key is IMoveKey) ((IMoveKey)pair.Key).KeyIndex = 3;
+				if (pair.Key is IModeKey) ((IModeKey)pair.Key).MoveKeyMappings = new short[] { 1, 2, 3, 4, 5, 6 };
+				ComActivation.Attach((AxHost)pair.Key, pair.Value);
+				pair.Key.UserMode = 8;
+				if (pair.Key is IMoveKey) ((IMoveKey)pair.Key).KeyIndex = 4;
+				if (pair.Key is IModeKey) ((IModeKey)pair.Key).MoveKeyMappings = new short[] { 6, 5, 4, 3, 2, 1 };
+				ComActivation.Create((AxHost)pair.Key);
+
+				var expected = new List<string> { "InitOCX", "UserMode=8" };
+				if (pair.Key is IMoveKey) expected.Add("KeyIndex=4");
+				if (pair.Key is IModeKey) expected.Add("SetKeyMove(6,5,4,3,2,1)");
+				Assert.Equal(expected, pair.Value.Calls.SkipWhile(call => call != "InitOCX"));
+			}
+		}
+
+		/// <summary>
+		/// A move key whose window the platform would make: Mono's AxHost cannot, so none is made.
+		/// </summary>
+		class WindowlessMoveStatKey : AxMoveStatKey
+		{
+			protected override void CreateHandle() { }
+		}
+
+		[Fact]
+		public void AMoveKeyNeverShownIsStartedBeforeItsFirstPress()
+		{
+			var ocx = new MoveStatKeyStandIn();
+			IStatusKey key = new WindowlessMoveStatKey();
+			key.UserMode = 2;
+			ComActivation.Attach((AxHost)key, ocx);
+			key.DoKeyDown(true);
+			key.DoKeyUp(true);
+			Assert.Equal(new[] { "InitOCX", "UserMode=2", "KeyIndex=0", "KeyDown(True)", "KeyUp(True)" }, ocx.Calls);
 		}
 
 		[Fact]

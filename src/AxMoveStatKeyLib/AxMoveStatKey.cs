@@ -119,8 +119,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 // Runs once per control lifetime, guarded by isInitialized. InitOCX must precede
                 // UserMode so the buffered value lands on an initialized object.
                 ocx.InitOCX();
-                // Applies the value buffered by the UserMode setter while no ActiveX object
-                // existed. It is 0 if none was set.
+                // Applies the last value given to the UserMode setter. It is 0 if none was set.
                 ocx.UserMode = userMode;
             }
         }
@@ -277,10 +276,10 @@ namespace BelneVel.AxMoveStatKeyLib
             }
             set
             {
-                // Before the ActiveX object exists, the value is buffered for OnCreateControl
-                // instead of throwing. The getter still throws in that state.
-                if (ocx == null) userMode = value;
-                else ocx.UserMode = value;
+                // The value is always kept for OnCreateControl, so it is the one applied after
+                // InitOCX. Before the ActiveX object exists the getter still throws.
+                userMode = value;
+                if (ocx != null) ocx.UserMode = value;
             }
         }
 
@@ -449,8 +448,8 @@ namespace BelneVel.AxMoveStatKeyLib
         private bool isInitialized = false;
         private short userMode = 0;
         /// <summary>
-        /// Holds six key codes buffered by MoveKeyMappings until the ActiveX object exists. It
-        /// stays null if none were set before creation.
+        /// Holds the last six key codes set through MoveKeyMappings, for OnCreateControl. It stays
+        /// null if none were set.
         /// </summary>
         private short[] moveKeyMap = null;
 
@@ -549,8 +548,8 @@ namespace BelneVel.AxMoveStatKeyLib
                 ocx.InitOCX();
                 ocx.UserMode = userMode;
 
-                // A mapping buffered through MoveKeyMappings before the ActiveX object existed is
-                // applied here, after InitOCX and UserMode. It is applied only once, on first
+                // The last mapping set through MoveKeyMappings is applied here, after InitOCX and
+                // UserMode. It is applied only once, on first
                 // creation.
                 if (moveKeyMap != null)
                 {
@@ -711,10 +710,10 @@ namespace BelneVel.AxMoveStatKeyLib
             }
             set
             {
-                // Before the ActiveX object exists, the value is buffered for OnCreateControl
-                // instead of throwing. The getter still throws in that state.
-                if (ocx == null) userMode = value;
-                else ocx.UserMode = value;
+                // The value is always kept for OnCreateControl, so it is the one applied after
+                // InitOCX. Before the ActiveX object exists the getter still throws.
+                userMode = value;
+                if (ocx != null) ocx.UserMode = value;
             }
         }
 
@@ -868,15 +867,9 @@ namespace BelneVel.AxMoveStatKeyLib
                 // buffered or applied.
                 if (value == null || value.Length != 6) throw new ArgumentException("Array has wrong size!", "MoveKeyMappings");
 
+                moveKeyMap = value;
                 if (ocx != null)
                     ocx.SetKeyMove(value[0], value[1], value[2], value[3], value[4], value[5]);
-                else
-                {
-                    if (moveKeyMap == null)
-                    {
-                        moveKeyMap = value;
-                    }
-                }
             }
         }
 

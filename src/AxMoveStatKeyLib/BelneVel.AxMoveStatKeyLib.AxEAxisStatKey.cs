@@ -18,9 +18,9 @@ namespace BelneVel.AxMoveStatKeyLib {
 		private System.Windows.Forms.AxHost.ConnectionPointCookie cookie;
 
 		/// <summary>
-		/// Pending settings keyed by name. Text, Value, ModeState and Cart are always recorded, so
-		/// their getters answer from here even after creation. UserMode, State, Robot and Extern
-		/// are recorded only while ocx is null, and their getters read the native control. Each
+		/// Pending settings keyed by name. Every setting is always recorded, so creation replays the
+		/// last value set. The getters of Text, Value, ModeState and Cart answer from here even
+		/// after creation; those of UserMode, State, Robot and Extern read the native control. Each
 		/// entry is boxed with the exact type OnCreateControl unboxes; storing, for example, an int
 		/// under "UserMode" would throw InvalidCastException there.
 		/// </summary>
@@ -226,11 +226,10 @@ namespace BelneVel.AxMoveStatKeyLib {
 				return ocx.State;
 			}
 			set {
-				if (ocx == null) {
-					// Deferred only while the native control is absent. Later reads always go to
-					// the native control and throw without it.
-					initProperties["State"] = value;
-				} else ocx.State = value;
+				// Always kept for the replay on creation. Reads always go to the native control
+				// and throw without it.
+				initProperties["State"] = value;
+				if (ocx != null) ocx.State = value;
 			}
 		}
 
@@ -242,9 +241,8 @@ namespace BelneVel.AxMoveStatKeyLib {
 				return ocx.UserMode;
 			}
 			set {
-				if (ocx == null) {
-					initProperties["UserMode"] = value;
-				} else {
+				initProperties["UserMode"] = value;
+				if (ocx != null) {
 					ocx.UserMode = value;
 				}
 			}
@@ -381,13 +379,12 @@ namespace BelneVel.AxMoveStatKeyLib {
 				}
 				return ocx.Robot;
 			}
-			// Written to either the native control or the pending settings, never both, so a value
-			// set after creation is not kept for replay.
+			// Always kept in the pending settings as well, so the value set last is the one
+			// replayed on creation.
 			set {
+				initProperties["Robot"] = value;
 				if (ocx != null) {
 					ocx.Robot = value;
-				} else {
-					initProperties["Robot"] = value;
 				}
 			}
 		}
@@ -400,10 +397,9 @@ namespace BelneVel.AxMoveStatKeyLib {
 				return ocx.Extern;
 			}
 			set {
+				initProperties["Extern"] = value;
 				if (ocx != null) {
 					ocx.Extern = value;
-				} else {
-					initProperties["Extern"] = value;
 				}
 			}
 		}

@@ -25,8 +25,9 @@ namespace BelneVel.AxMoveStatKeyLib {
 		
 		private bool isInitialized = false;
 		/// <summary>
-		/// Holds a user mode set while the native control was absent. OnCreateControl applies it
-		/// after InitOCX, because the native control has no user mode to receive before then.
+		/// Holds the last user mode set, also while the native control is absent. OnCreateControl
+		/// applies it after InitOCX, because the native control has no user mode to receive before
+		/// then.
 		/// </summary>
 		private short userMode = 0;
 		
@@ -234,11 +235,10 @@ namespace BelneVel.AxMoveStatKeyLib {
 				return ocx.UserMode;
 			}
 			// The only setter in this class that tolerates a missing native control; the value
-			// waits in userMode until OnCreateControl.
+			// is always kept in userMode for OnCreateControl.
 			set {
-				if (ocx == null) {
-					userMode = value;
-				} else {
+				userMode = value;
+				if (ocx != null) {
 					ocx.UserMode = value;
 				}
 			}

@@ -242,9 +242,8 @@ namespace BelneVel.AxMoveStatKeyLib
             }
             set
             {
-                if (ocx == null)
-                    userMode = value;
-                else
+                userMode = value;
+                if (ocx != null)
                     ocx.UserMode = value;
             }
         }

@@ -30,8 +30,8 @@ namespace BelneVel.AxMoveStatKeyLib
 		private bool isInitialized = false; // Used for keeping track of solo initialization.  See OnCreateControl.
 		private string strKeyText;
 		/// <summary>
-		/// Holds a user mode set before the control is attached, so OnCreateControl can pass it on
-		/// after InitOCX.
+		/// Holds the last user mode set, also before the control is attached, so OnCreateControl can
+		/// pass it on after InitOCX.
 		/// </summary>
 		private short userMode = 0;
         #endregion
@@ -132,8 +132,8 @@ namespace BelneVel.AxMoveStatKeyLib
 			if (!isInitialized)
 			{
 				isInitialized = true;
-				// InitOCX must run before UserMode is set, since userMode holds the value buffered
-				// while no control was attached.
+				// InitOCX must run before UserMode is set, since userMode holds the value set so
+				// far, also while no control was attached.
 				ocx.InitOCX();
                 ocx.UserMode = userMode;
 			}
@@ -320,13 +320,10 @@ namespace BelneVel.AxMoveStatKeyLib
             [System.Diagnostics.DebuggerStepThrough]
             set
             {
-                // With no control attached, the value is kept and applied after InitOCX in
-                // OnCreateControl rather than throwing.
-                if (ocx == null)
-                {
-                    userMode = (short)value;
-                }
-                else
+                // The value is always kept and applied after InitOCX in OnCreateControl; with no
+                // control attached, the setter does not throw.
+                userMode = (short)value;
+                if (ocx != null)
                 {
                     ocx.UserMode = (short)value;
                 }

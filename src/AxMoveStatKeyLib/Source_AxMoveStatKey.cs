@@ -34,7 +34,7 @@ namespace BelneVel.AxMoveStatKeyLib
 		/// </summary>
 		bool	isInitialized = false;
 		/// <summary>
-		/// Buffered UserMode and KeyIndex for setters called before the control exists.
+		/// Buffered UserMode and KeyIndex, kept by every set, also before the control exists.
 		/// OnCreateControl pushes them after InitOCX.
 		/// </summary>
 		short	userMode = 0;
@@ -193,9 +193,9 @@ namespace BelneVel.AxMoveStatKeyLib
 		{
 			if(ocx == null)
 				throw new InvalidActiveXStateException("DoKeyDown", ActiveXInvokeKind.MethodInvoke);
-			// The ActiveX key press needs a live window, so a handle is created on demand for keys
-			// that have never been shown.
-			if(!this.IsHandleCreated)CreateHandle();
+			// The ActiveX key press needs a live window and a started control, so keys that have
+			// never been shown get their handle and their first OnCreateControl on demand.
+			if(!this.IsHandleCreated){CreateHandle(); OnCreateControl();}
 			ocx.KeyDown(bSecond);
 		}
 
@@ -203,7 +203,7 @@ namespace BelneVel.AxMoveStatKeyLib
 		{
 			if(ocx == null)
 				throw new InvalidActiveXStateException("DoKeyUp", ActiveXInvokeKind.MethodInvoke);
-			if(!this.IsHandleCreated)CreateHandle();
+			if(!this.IsHandleCreated){CreateHandle(); OnCreateControl();}
 			ocx.KeyUp(bSecond);
 		}
 
@@ -275,11 +275,10 @@ namespace BelneVel.AxMoveStatKeyLib
 			}
 			set
 			{
-				// With no control yet, the value is held and applied in OnCreateControl. Reading
-				// it still throws until the control exists.
-				if(ocx == null)
-					userMode = value;
-				else 
+				// The value is always held and applied in OnCreateControl. Reading it still throws
+				// until the control exists.
+				userMode = value;
+				if(ocx != null)
 					ocx.UserMode = value;
 			}
 		}
@@ -426,9 +425,8 @@ namespace BelneVel.AxMoveStatKeyLib
 			set
 			{
 				// Same buffering as UserMode. The value is only applied on first initialisation.
-				if(ocx == null)
-					keyIndex = value;
-				else 
+				keyIndex = value;
+				if(ocx != null)
 					ocx.KeyIndex = value;
 			}
 		}

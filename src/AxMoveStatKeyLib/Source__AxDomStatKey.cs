@@ -30,7 +30,7 @@ namespace BelneVel.AxMoveStatKeyLib
 		/// </summary>
 		bool	isInitialized = false;
 		/// <summary>
-		/// Buffered UserMode for a setter called before the control exists. It is applied after
+		/// Buffered UserMode, kept by every set, also before the control exists. It is applied after
 		/// InitOCX in OnCreateControl.
 		/// </summary>
 		short	userMode = 0;
@@ -272,11 +272,10 @@ namespace BelneVel.AxMoveStatKeyLib
 			}
 			set
 			{
-				// With no control yet, the value is buffered for OnCreateControl. The getter still
-				// throws until the control exists.
-				if(ocx == null)
-					userMode = value;
-				else 
+				// The value is always buffered for OnCreateControl. The getter still throws until
+				// the control exists.
+				userMode = value;
+				if(ocx != null)
 					ocx.UserMode = value;
 			}
 		}

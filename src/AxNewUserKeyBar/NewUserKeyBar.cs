@@ -111,9 +111,8 @@ namespace BelneVel.AxNewUserKeyBar
             }
             set
             {
-                if (ocx == null)
-                    userMode = value;
-                else
+                userMode = value;
+                if (ocx != null)
                     ocx.UserMode = value;
             }
         }

@@ -136,7 +136,7 @@ namespace BelneVel.AxParaStatKeyLib
                 // top-level window if initialised too early. The isInitialized flag keeps this to
                 // the first creation only.
                 ocx.InitOCX();
-                // Applies a UserMode value that was stored while ocx was still null, so a value
+                // Applies the last UserMode value set, also while ocx was still null, so a value
                 // set before creation is not lost. Without this line the native control would keep
                 // its own default.
                 ocx.UserMode = userMode;
@@ -336,14 +336,10 @@ namespace BelneVel.AxParaStatKeyLib
             }
             set
             {
-                if (ocx == null)
-                {
-                    // Before the native control exists, the value is only buffered.
-                    // OnCreateControl pushes it across once InitOCX has run, and the getter still
-                    // throws until then.
-                    userMode = value;
-                }
-                else
+                // The value is always buffered. OnCreateControl pushes it across once InitOCX has
+                // run, and the getter throws until the native control exists.
+                userMode = value;
+                if (ocx != null)
                 {
                     ocx.UserMode = value;
                 }

@@ -27,8 +27,8 @@ namespace BelneVel.AxSoftKeyLib
 
 		bool                  isInitialized = false;
 		/// <summary>
-		/// Holds a user mode assigned while ocx is still null. OnCreateControl applies it on first
-		/// creation.
+		/// Holds the last user mode assigned, also while ocx is still null. OnCreateControl applies
+		/// it on first creation.
 		/// </summary>
 		short                 userMode = 0;
 		
@@ -58,6 +58,20 @@ namespace BelneVel.AxSoftKeyLib
 			// Created is handled as well as Changed, because some editors save by writing a new
 			// file.
 			watcher.Created += new FileSystemEventHandler(OnChanged);
+		}
+
+		/// <summary>
+		/// The ini watcher and the debounce timer go with the bar, so no file event reaches a
+		/// disposed control.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				watcher.Dispose();
+				timer.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 
 		//--------------------------------------------
@@ -146,8 +160,8 @@ namespace BelneVel.AxSoftKeyLib
 		{
 			base.OnCreateControl();
 
-			// The first creation initializes the bar and applies any user mode set before the
-			// ActiveX control existed. Later calls are skipped, and OnHandleCreated handles
+			// The first creation initializes the bar and applies the last user mode set, also
+			// before the ActiveX control existed. Later calls are skipped, and OnHandleCreated handles
 			// re-creation.
 			if (!isInitialized)
 			{
@@ -331,13 +345,10 @@ namespace BelneVel.AxSoftKeyLib
 			}
 			set 
 			{
-				if (ocx == null)
-				{
-					// There is no control yet, so the value is kept and applied during
-					// OnCreateControl. Once a control exists, it is written straight to the bar.
-					userMode = value;
-				}
-				else
+				// The value is kept and applied during OnCreateControl. Once a control exists, it
+				// is also written straight to the bar.
+				userMode = value;
+				if (ocx != null)
 				{
 					ocx.UserMode = value;
 				}

@@ -72,6 +72,20 @@ namespace BelneVel.AxSoftKeyLib
             watcher.Created += new FileSystemEventHandler(OnChanged);
         }
 
+        /// <summary>
+        /// The ini watcher and the debounce timer go with the menu bar, so no file event reaches a
+        /// disposed control.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                watcher.Dispose();
+                timer.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         #region Backs
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), DispId(-501), ComAliasName(@"System.UInt32"), Browsable(true)]
@@ -183,7 +197,7 @@ namespace BelneVel.AxSoftKeyLib
 
         /// <summary>
         /// Starts the ActiveX control only once, on first creation, and applies the UserMode value
-        /// that was stored while no control was attached.
+        /// set last, also while no control was attached.
         /// </summary>
         protected override void OnCreateControl()
         {
@@ -371,8 +385,8 @@ namespace BelneVel.AxSoftKeyLib
         }
 
         /// <summary>
-        /// Unlike the other setters, this one never throws. Before the control is attached, the
-        /// value is kept and applied on first creation.
+        /// Unlike the other setters, this one never throws. The value is always kept and applied
+        /// on first creation.
         /// </summary>
         short IKeyBar.UserMode
         {
@@ -386,11 +400,8 @@ namespace BelneVel.AxSoftKeyLib
             }
             set
             {
-                if (ocx == null)
-                {
-                    userMode = value;
-                }
-                else
+                userMode = value;
+                if (ocx != null)
                 {
                     ocx.UserMode = value;
                 }

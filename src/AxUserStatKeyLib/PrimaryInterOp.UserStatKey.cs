@@ -135,7 +135,7 @@ namespace BelneVel.AxUserStatKeyLib
         private short userMode = 0;
 
         /// <summary>
-        /// Starts the control once and applies the UserMode that was stored before the control was
+        /// Starts the control once and applies the UserMode set last, also before the control was
         /// attached. Throws NullReferenceException if attaching failed.
         /// </summary>
         protected override void OnCreateControl()
@@ -319,14 +319,11 @@ namespace BelneVel.AxUserStatKeyLib
                 }
                 return ocx.UserMode;
             }
-            // Never throws. Before attachment, the value is kept and applied in OnCreateControl.
+            // Never throws. The value is always kept and applied in OnCreateControl.
             set
             {
-                if (ocx == null)
-                {
-                    userMode = value;
-                }
-                else
+                userMode = value;
+                if (ocx != null)
                 {
                     ocx.UserMode = value;
                 }
