@@ -18,11 +18,11 @@ namespace BelneVel.AxMoveStatKeyLib {
 		private System.Windows.Forms.AxHost.ConnectionPointCookie cookie;
 
 		/// <summary>
-		/// Pending settings keyed by name. Every setting is always recorded, so creation replays the
-		/// last value set. The getters of Text, Value, ModeState and Cart answer from here even
-		/// after creation; those of UserMode, State, Robot and Extern read the native control. Each
-		/// entry is boxed with the exact type OnCreateControl unboxes; storing, for example, an int
-		/// under "UserMode" would throw InvalidCastException there.
+		/// Pending settings keyed by name. Every setting is always recorded, so creation replays
+		/// the last value set. The getters of Text, Value, ModeState and Cart answer from here
+		/// even after creation; those of UserMode, State, Robot and Extern read the native
+		/// control. Each entry is boxed with the exact type OnCreateControl unboxes; storing, for
+		/// example, an int under "UserMode" would throw InvalidCastException there.
 		/// </summary>
 		private ListDictionary initProperties = new ListDictionary();
 

@@ -30,8 +30,8 @@ namespace BelneVel.AxMoveStatKeyLib
 		private bool isInitialized = false; // Used for keeping track of solo initialization.  See OnCreateControl.
 		private string strKeyText;
 		/// <summary>
-		/// Holds the last user mode set, also before the control is attached, so OnCreateControl can
-		/// pass it on after InitOCX.
+		/// Holds the last user mode set, also before the control is attached, so OnCreateControl
+		/// can pass it on after InitOCX.
 		/// </summary>
 		private short userMode = 0;
         #endregion

@@ -30,8 +30,8 @@ namespace BelneVel.AxMoveStatKeyLib
 		/// </summary>
 		bool	isInitialized = false;
 		/// <summary>
-		/// Buffered UserMode, kept by every set, also before the control exists. It is applied after
-		/// InitOCX in OnCreateControl.
+		/// Buffered UserMode, kept by every set, also before the control exists. It is applied
+		/// after InitOCX in OnCreateControl.
 		/// </summary>
 		short	userMode = 0;
 

@@ -161,8 +161,8 @@ namespace BelneVel.AxSoftKeyLib
 			base.OnCreateControl();
 
 			// The first creation initializes the bar and applies the last user mode set, also
-			// before the ActiveX control existed. Later calls are skipped, and OnHandleCreated handles
-			// re-creation.
+			// before the ActiveX control existed. Later calls are skipped, and OnHandleCreated
+			// handles re-creation.
 			if (!isInitialized)
 			{
 				isInitialized = true;
