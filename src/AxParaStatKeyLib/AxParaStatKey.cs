@@ -33,7 +33,7 @@ namespace BelneVel.AxParaStatKeyLib
         event BelneVel.KRCModel.Commands.StateKeyEventHandler keyUp;
         event BelneVel.KRCModel.Commands.StateKeyEventHandler keyDown;
 
-        event BelneVel.KRCModel.Commands.IncrementEventHandler k;
+        event BelneVel.KRCModel.Commands.IncrementEventHandler increment;
 
         #endregion
 
@@ -537,12 +537,12 @@ namespace BelneVel.AxParaStatKeyLib
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                k = (BelneVel.KRCModel.Commands.IncrementEventHandler)Delegate.Combine(k, value);
+                increment = (BelneVel.KRCModel.Commands.IncrementEventHandler)Delegate.Combine(increment, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                k = (BelneVel.KRCModel.Commands.IncrementEventHandler)Delegate.Remove(k, value);
+                increment = (BelneVel.KRCModel.Commands.IncrementEventHandler)Delegate.Remove(increment, value);
             }
         }
 
@@ -550,11 +550,11 @@ namespace BelneVel.AxParaStatKeyLib
         {
             add
             {
-                this.k += value;
+                this.increment += value;
             }
             remove
             {
-                this.k -= value;
+                this.increment -= value;
             }
         }
 
@@ -564,9 +564,9 @@ namespace BelneVel.AxParaStatKeyLib
         /// </summary>
         internal void RaiseOnIncParam(object sender, IncrementEventArgs ea)
         {
-            if (k != null)
+            if (increment != null)
             {
-                k(sender, ea);
+                increment(sender, ea);
             }
         }
 
