@@ -384,7 +384,7 @@ namespace BelneVel.AxMoveStatKeyLib
         {
             // The short state is widened to int for the managed event args. Every short value
             // fits, so nothing is lost.
-            this.parent.RaiseOnStatKeyUp(this.parent, new StateKeyEventArgs((int)nState, bPlus));
+            this.parent.RaiseOnStatKeyUp(this.parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace BelneVel.AxMoveStatKeyLib
         /// </summary>
         public virtual void StatKeyDown(short nState, bool bPlus)
         {
-            this.parent.RaiseOnStatKeyDown(this.parent, new StateKeyEventArgs((int)nState, bPlus));
+            this.parent.RaiseOnStatKeyDown(this.parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace BelneVel.AxMoveStatKeyLib
         /// </summary>
         public virtual void StatKeyClick(short nState, bool bPlus)
         {
-            this.parent.RaiseOnStatKeyClick(this.parent, new StateKeyEventArgs((int)nState, bPlus));
+            this.parent.RaiseOnStatKeyClick(this.parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>
@@ -975,7 +975,7 @@ namespace BelneVel.AxMoveStatKeyLib
         {
             // The short state is widened to int for the managed event args. Every short value
             // fits, so nothing is lost.
-            this.parent.RaiseOnStatKeyUp(this.parent, new StateKeyEventArgs((int)nState, bPlus));
+            this.parent.RaiseOnStatKeyUp(this.parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>
@@ -983,7 +983,7 @@ namespace BelneVel.AxMoveStatKeyLib
         /// </summary>
         public virtual void StatKeyDown(short nState, bool bPlus)
         {
-            this.parent.RaiseOnStatKeyDown(this.parent, new StateKeyEventArgs((int)nState, bPlus));
+            this.parent.RaiseOnStatKeyDown(this.parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>
@@ -991,7 +991,7 @@ namespace BelneVel.AxMoveStatKeyLib
         /// </summary>
         public virtual void StatKeyClick(short nState, bool bPlus)
         {
-            this.parent.RaiseOnStatKeyClick(this.parent, new StateKeyEventArgs((int)nState, bPlus));
+            this.parent.RaiseOnStatKeyClick(this.parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace BelneVel.AxMoveStatKeyLib {
 		[System.Runtime.InteropServices.ComAliasName("stdole.StdFont")]
 		public override System.Drawing.Font Font {
 			get {
-				return (ocx == null || !PropsValid() ? base.Font : (System.Drawing.Font)System.Windows.Forms.AxHost.GetFontFromIFont(ocx.Font));
+				return (ocx == null || !PropsValid() ? base.Font : System.Windows.Forms.AxHost.GetFontFromIFont(ocx.Font));
 			} set {
 				base.Font = value;
 				if (ocx != null) {
@@ -76,7 +76,7 @@ namespace BelneVel.AxMoveStatKeyLib {
 				if (ocx == null) {
 					throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Version", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertyGet);
 				}
-				return (string)ocx.Version;
+				return ocx.Version;
 			}
 		}
 

@@ -55,7 +55,7 @@ namespace BelneVel.AxMoveStatKeyLib
         [ComAliasName("stdole.StdFont"), DispIdAttribute((unchecked((int)0xfffffe00))), Browsable(true), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public override Font Font
         {
-            get { return ((ocx != null) && PropsValid()) ? AxHost.GetFontFromIFont((object)ocx.Font) : base.Font; }
+            get { return ((ocx != null) && PropsValid()) ? AxHost.GetFontFromIFont(ocx.Font) : base.Font; }
             set
             {
                 base.Font = value;
@@ -299,28 +299,28 @@ namespace BelneVel.AxMoveStatKeyLib
         [DebuggerStepThrough]
         internal void RaiseOnStateChanged(object sender, BelneVel.AxControls.StateChangedEventArgs ea)
         {
-            BelneVel.AxControls.StateChangedEventHandler handler = (BelneVel.AxControls.StateChangedEventHandler)stateChanged;
+            BelneVel.AxControls.StateChangedEventHandler handler = stateChanged;
             if (handler != null) handler(sender, ea);
         }
 
         [DebuggerStepThrough]
         internal void RaiseOnStatKeyUp(object sender, BelneVel.KRCModel.Commands.StateKeyEventArgs ea)
         {
-            BelneVel.KRCModel.Commands.StateKeyEventHandler handler = (BelneVel.KRCModel.Commands.StateKeyEventHandler)keyUp;
+            BelneVel.KRCModel.Commands.StateKeyEventHandler handler = keyUp;
             if (handler != null) handler(sender, ea);
         }
 
         [DebuggerStepThrough]
         internal void RaiseOnStatKeyDown(object sender, BelneVel.KRCModel.Commands.StateKeyEventArgs ea)
         {
-            BelneVel.KRCModel.Commands.StateKeyEventHandler handler = (BelneVel.KRCModel.Commands.StateKeyEventHandler)keyDown;
+            BelneVel.KRCModel.Commands.StateKeyEventHandler handler = keyDown;
             if (handler != null) handler(sender, ea);
         }
 
         [DebuggerStepThrough]
         internal void RaiseOnStatKeyClick(object sender, BelneVel.KRCModel.Commands.StateKeyEventArgs ea)
         {
-            BelneVel.KRCModel.Commands.StateKeyEventHandler handler = (BelneVel.KRCModel.Commands.StateKeyEventHandler)keyClick;
+            BelneVel.KRCModel.Commands.StateKeyEventHandler handler = keyClick;
             if (handler != null) handler(sender, ea);
         }
 

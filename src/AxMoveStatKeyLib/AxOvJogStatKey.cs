@@ -106,7 +106,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("Version", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (string)(ocx.Version);
+                return ocx.Version;
             }
         }
         #endregion
@@ -242,7 +242,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 }
                 // The cache is updated only after SetText returns, so a call that throws leaves
                 // the old text in place.
-                ocx.SetText((string)value);
+                ocx.SetText(value);
                 strKeyText = value;
             }
         }
@@ -267,7 +267,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("SetValue", AxHost.ActiveXInvokeKind.MethodInvoke);
                 }
-                ocx.SetValue((object)value);
+                ocx.SetValue(value);
             }
         }
 
@@ -280,7 +280,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("NumStates", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.NumStates);
+                return ocx.NumStates;
             }
         }
 
@@ -293,7 +293,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("CtlState", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.State);
+                return ocx.State;
             }
             [System.Diagnostics.DebuggerStepThrough]
             set
@@ -302,7 +302,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("CtlState", AxHost.ActiveXInvokeKind.PropertySet);
                 }
-                ocx.State = (short)value;
+                ocx.State = value;
             }
         }
 
@@ -315,17 +315,17 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("UserMode", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.UserMode);
+                return ocx.UserMode;
             }
             [System.Diagnostics.DebuggerStepThrough]
             set
             {
                 // The value is always kept and applied after InitOCX in OnCreateControl; with no
                 // control attached, the setter does not throw.
-                userMode = (short)value;
+                userMode = value;
                 if (ocx != null)
                 {
-                    ocx.UserMode = (short)value;
+                    ocx.UserMode = value;
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("LogLevel", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.LogLevel);
+                return ocx.LogLevel;
             }
             [System.Diagnostics.DebuggerStepThrough]
             set
@@ -348,7 +348,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("LogLevel", AxHost.ActiveXInvokeKind.PropertySet);
                 }
-                ocx.LogLevel = (short)value;
+                ocx.LogLevel = value;
             }
         }
 
@@ -451,7 +451,7 @@ namespace BelneVel.AxMoveStatKeyLib
             }
             // Passes 10 and an empty string to ModulProc, the same call the program-speed key
             // makes.
-            ocx.ModulProc((short)10, "");
+            ocx.ModulProc(10, "");
         }
 
         private event CheckModulProcEventHandler evCheckModulProc = null;
@@ -521,36 +521,36 @@ namespace BelneVel.AxMoveStatKeyLib
         {
             // The wrapper is passed as sender, so handlers get the key and not the event
             // multicaster.
-            parent.RaiseOnStateChanged(parent, new StateChangedEventArgs((short)nState));
+            parent.RaiseOnStateChanged(parent, new StateChangedEventArgs(nState));
         }
 
         public virtual void StatKeyUp(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyUp(parent, new StateKeyEventArgs((short)nState, bPlus));
+            parent.RaiseOnStatKeyUp(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void StatKeyDown(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyDown(parent, new StateKeyEventArgs((short)nState, bPlus));
+            parent.RaiseOnStatKeyDown(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void StatKeyClick(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyClick(parent, new StateKeyEventArgs((short)nState, bPlus));
+            parent.RaiseOnStatKeyClick(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void CheckModulProc(short nProcID, bool bCheck)
         {
             // The control's process id is replaced by the fixed id 171, not the 170 used by the
             // program-speed key, and the check flag is inverted.
-            parent.RaiseOnCheckModulProc(parent, new CheckModulProcEventArgs("HMI", (short)171, !bCheck));
+            parent.RaiseOnCheckModulProc(parent, new CheckModulProcEventArgs("HMI", 171, !bCheck));
         }
 
         public virtual void EnableModulProc(short nProcID, bool bEnable)
         {
             // The enable flag passes through unchanged, unlike the inverted check flag in
             // CheckModulProc.
-            parent.RaiseOnEnableModulProc(parent, new EnableModulProcEventArgs("HMI", (short)171, bEnable));
+            parent.RaiseOnEnableModulProc(parent, new EnableModulProcEventArgs("HMI", 171, bEnable));
         }
 
         /// <summary>

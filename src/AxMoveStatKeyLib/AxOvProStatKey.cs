@@ -106,7 +106,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("Version", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (string)(ocx.Version);
+                return ocx.Version;
             }
         }
         #endregion
@@ -242,7 +242,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 }
                 // The cache is updated only after SetText returns, so a call that throws leaves
                 // the old text in place.
-                ocx.SetText((string)value);
+                ocx.SetText(value);
                 strKeyText = value;
             }
         }
@@ -267,7 +267,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("SetValue", AxHost.ActiveXInvokeKind.MethodInvoke);
                 }
-                ocx.SetValue((object)value);
+                ocx.SetValue(value);
             }
         }
 
@@ -280,7 +280,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("NumStates", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.NumStates);
+                return ocx.NumStates;
             }
         }
 
@@ -293,7 +293,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("CtlState", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.State);
+                return ocx.State;
             }
             [System.Diagnostics.DebuggerStepThrough]
             set
@@ -302,7 +302,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("CtlState", AxHost.ActiveXInvokeKind.PropertySet);
                 }
-                ocx.State = (short)value;
+                ocx.State = value;
             }
         }
 
@@ -315,17 +315,17 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("UserMode", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.UserMode);
+                return ocx.UserMode;
             }
             [System.Diagnostics.DebuggerStepThrough]
             set
             {
                 // The value is always kept and applied after InitOCX in OnCreateControl; with no
                 // control attached, the setter does not throw.
-                userMode = (short)value;
+                userMode = value;
                 if (ocx != null)
                 {
-                    ocx.UserMode = (short)value;
+                    ocx.UserMode = value;
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("LogLevel", AxHost.ActiveXInvokeKind.PropertyGet);
                 }
-                return (short)(ocx.LogLevel);
+                return ocx.LogLevel;
             }
             [System.Diagnostics.DebuggerStepThrough]
             set
@@ -348,7 +348,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 {
                     throw new AxHost.InvalidActiveXStateException("LogLevel", AxHost.ActiveXInvokeKind.PropertySet);
                 }
-                ocx.LogLevel = (short)value;
+                ocx.LogLevel = value;
             }
         }
 
@@ -450,7 +450,7 @@ namespace BelneVel.AxMoveStatKeyLib
                 throw new AxHost.InvalidActiveXStateException("ModulProc", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
             // Passes 10 and an empty string to ModulProc, the same call the jog key makes.
-            ocx.ModulProc((short)10, "");
+            ocx.ModulProc(10, "");
         }
 
         private event CheckModulProcEventHandler evCheckModulProc = null;
@@ -522,36 +522,36 @@ namespace BelneVel.AxMoveStatKeyLib
             // multicaster.
             parent.RaiseOnStateChanged(
                 parent,
-                new StateChangedEventArgs((short)nState));
+                new StateChangedEventArgs(nState));
         }
 
         public virtual void StatKeyUp(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyUp(parent, new StateKeyEventArgs((short)nState, bPlus));
+            parent.RaiseOnStatKeyUp(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void StatKeyDown(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyDown(parent, new StateKeyEventArgs((short)nState, bPlus));
+            parent.RaiseOnStatKeyDown(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void StatKeyClick(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyClick(parent, new StateKeyEventArgs((short)nState, bPlus));
+            parent.RaiseOnStatKeyClick(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void CheckModulProc(short nProcID, bool bCheck)
         {
             // The control's process id is replaced by the fixed id 170, and the check flag is
             // inverted before it reaches the host.
-            parent.RaiseOnCheckModulProc(parent, new CheckModulProcEventArgs("HMI", (short)170, !bCheck));
+            parent.RaiseOnCheckModulProc(parent, new CheckModulProcEventArgs("HMI", 170, !bCheck));
         }
 
         public virtual void EnableModulProc(short nProcID, bool bEnable)
         {
             // The enable flag passes through unchanged, unlike the inverted check flag in
             // CheckModulProc.
-            parent.RaiseOnEnableModulProc(parent, new EnableModulProcEventArgs("HMI", (short)170, bEnable));
+            parent.RaiseOnEnableModulProc(parent, new EnableModulProcEventArgs("HMI", 170, bEnable));
         }
 
         /// <summary>

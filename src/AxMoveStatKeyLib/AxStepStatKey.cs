@@ -83,7 +83,7 @@ namespace BelneVel.AxMoveStatKeyLib {
 				if (ocx == null) {
 					throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("Version", System.Windows.Forms.AxHost.ActiveXInvokeKind.PropertyGet);
 				}
-				return (string)ocx.Version;
+				return ocx.Version;
 			}
 		}
 

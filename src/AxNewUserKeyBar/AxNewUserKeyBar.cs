@@ -268,21 +268,21 @@ namespace BelneVel.AxNewUserKeyBar
         [DebuggerStepThrough]
         internal void RaiseOnInitOK(object sender, __NewUserKeyBar_InitOKEvent e)
         {
-            __NewUserKeyBar_InitOKEventHandler handler = (__NewUserKeyBar_InitOKEventHandler)InitOK;
+            __NewUserKeyBar_InitOKEventHandler handler = InitOK;
             if (handler != null) handler(sender, e);
         }
 
         [DebuggerStepThrough]
         internal void RaiseOnEnableModulProc(object sender, __NewUserKeyBar_EnableModulProcEvent e)
         {
-            __NewUserKeyBar_EnableModulProcEventHandler handler = (__NewUserKeyBar_EnableModulProcEventHandler)EnableModulProc;
+            __NewUserKeyBar_EnableModulProcEventHandler handler = EnableModulProc;
             if (handler != null) handler(sender, e);
         }
 
         [DebuggerStepThrough]
         internal void RaiseOnCheckModulProc(object sender, __NewUserKeyBar_CheckModulProcEvent e)
         {
-            __NewUserKeyBar_CheckModulProcEventHandler handler = (__NewUserKeyBar_CheckModulProcEventHandler)CheckModulProc;
+            __NewUserKeyBar_CheckModulProcEventHandler handler = CheckModulProc;
             if (handler != null) handler(sender, e);
         }
         #endregion "Die Multibaseevents vom ax"

@@ -594,27 +594,27 @@ namespace BelneVel.AxParaStatKeyLib
         {
             // bPlus gives the direction and nStep the step size. For example, IncParam(false, 5)
             // raises Increment with minus direction and a step of 5.
-            parent.RaiseOnIncParam(parent, new IncrementEventArgs(bPlus, (int)nStep));
+            parent.RaiseOnIncParam(parent, new IncrementEventArgs(bPlus, nStep));
         }
 
         public virtual void StateChanged(short nState)
         {
-            parent.RaiseOnStateChanged(parent, new StateChangedEventArgs((int)nState));
+            parent.RaiseOnStateChanged(parent, new StateChangedEventArgs(nState));
         }
 
         public virtual void StatKeyUp(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyUp(parent, new StateKeyEventArgs((int)nState, bPlus));
+            parent.RaiseOnStatKeyUp(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void StatKeyDown(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyDown(parent, new StateKeyEventArgs((int)nState, bPlus));
+            parent.RaiseOnStatKeyDown(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         public virtual void StatKeyClick(short nState, bool bPlus)
         {
-            parent.RaiseOnStatKeyClick(parent, new StateKeyEventArgs((int)nState, bPlus));
+            parent.RaiseOnStatKeyClick(parent, new StateKeyEventArgs(nState, bPlus));
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace BelneVel.AxSoftKeyLib
             {
                 if ((ocx != null) && PropsValid())
                 {
-                    return (Font)AxHost.GetFontFromIFont(ocx.Font);
+                    return AxHost.GetFontFromIFont(ocx.Font);
                 }
                 else
                 {

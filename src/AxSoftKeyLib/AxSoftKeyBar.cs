@@ -104,7 +104,7 @@ namespace BelneVel.AxSoftKeyLib
 			get 
 			{
 				if (ocx != null && PropsValid()) 
-					return (Font)AxHost.GetFontFromIFont(ocx.Font); 
+					return AxHost.GetFontFromIFont(ocx.Font); 
 				else
 					return base.Font;
 			}

@@ -85,7 +85,7 @@ namespace BelneVel.AxUserStatKeyLib
             {
                 if ((ocx != null) && PropsValid())
                 {
-                    return (Font)AxHost.GetFontFromIFont(ocx.Font);
+                    return AxHost.GetFontFromIFont(ocx.Font);
                 }
                 else
                 {

@@ -28,13 +28,13 @@ namespace BelneVel.AxUserStatKeyLib
 
 		public virtual void StateChanged(System.Int16 nState) {
 			// The Int16 state is widened to int, so every short value fits without loss.
-			parent.RaiseOnStateChanged(parent,new BelneVel.AxControls.StateChangedEventArgs((int)nState));}
+			parent.RaiseOnStateChanged(parent,new BelneVel.AxControls.StateChangedEventArgs(nState));}
 		public virtual void StatKeyUp(System.Int16 nState, bool bPlus) {
-			parent.RaiseOnStatKeyUp(parent,new BelneVel.KRCModel.Commands.StateKeyEventArgs((int)nState,bPlus));}
+			parent.RaiseOnStatKeyUp(parent,new BelneVel.KRCModel.Commands.StateKeyEventArgs(nState,bPlus));}
 		public virtual void StatKeyDown(System.Int16 nState, bool bPlus) {
-			parent.RaiseOnStatKeyDown(parent,new BelneVel.KRCModel.Commands.StateKeyEventArgs((int)nState,bPlus));}
+			parent.RaiseOnStatKeyDown(parent,new BelneVel.KRCModel.Commands.StateKeyEventArgs(nState,bPlus));}
 		public virtual void StatKeyClick(System.Int16 nState, bool bPlus) {
-			parent.RaiseOnStatKeyClick(parent,new BelneVel.KRCModel.Commands.StateKeyEventArgs((int)nState,bPlus));}
+			parent.RaiseOnStatKeyClick(parent,new BelneVel.KRCModel.Commands.StateKeyEventArgs(nState,bPlus));}
 		/// <summary>
 		/// These events are received but deliberately not forwarded, so subscribers on the wrapper
 		/// never see them.
