@@ -336,20 +336,17 @@ namespace BelneVel.AxNewUserKeyBar
 
         public virtual void InitOK(System.Boolean bOK)
         {
-            __NewUserKeyBar_InitOKEvent e = new __NewUserKeyBar_InitOKEvent(bOK);
-            parent.RaiseOnInitOK(parent, e);
+            parent.RaiseOnInitOK(parent, new __NewUserKeyBar_InitOKEvent(bOK));
         }
 
         public virtual void EnableModulProc(System.Int16 nProcID, System.Boolean bEnable)
         {
-            __NewUserKeyBar_EnableModulProcEvent e = new __NewUserKeyBar_EnableModulProcEvent(nProcID, bEnable);
-            parent.RaiseOnEnableModulProc(parent, e);
+            parent.RaiseOnEnableModulProc(parent, new __NewUserKeyBar_EnableModulProcEvent(nProcID, bEnable));
         }
 
         public virtual void CheckModulProc(System.Int16 nProcID, System.Boolean bCheck)
         {
-            __NewUserKeyBar_CheckModulProcEvent e = new __NewUserKeyBar_CheckModulProcEvent(nProcID, bCheck);
-            parent.RaiseOnCheckModulProc(parent, e);
+            parent.RaiseOnCheckModulProc(parent, new __NewUserKeyBar_CheckModulProcEvent(nProcID, bCheck));
         }
     }
 }
