@@ -86,7 +86,7 @@ namespace BelneVel.AxSoftKeyLib
             base.Dispose(disposing);
         }
 
-        #region Backs
+        #region Properties
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), DispId(-501), ComAliasName(@"System.UInt32"), Browsable(true)]
         public override Color BackColor

@@ -48,7 +48,7 @@ namespace BelneVel.AxUserStatKeyLib
             SetAboutBoxDelegate(new AxHost.AboutBoxDelegate(AboutBox));
         }
 
-        #region Backs
+        #region Properties
 
         /// <summary>
         /// Declared only on the interface, so a caller holding the control as a plain Control
